@@ -156,7 +156,8 @@ namespace UnityEngine.UI
 {
     public class Image : Behaviour
     {
-        public float fillAmount = 1;
+        float fill = 1;
+        public float fillAmount { get => fill; set => fill = Mathf.Clamp(value, 0, 1); }
         public Color color = new Color(1, 1, 1, 1);
     }
 
