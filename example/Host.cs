@@ -113,6 +113,7 @@ public static class Host
         Make("PointText", "PointText").AddComponent<TextMeshProUGUI>();
         Make("GameMusic", "GameMusic").AddComponent<AudioSource>();
         var gameOver = Make("GameOver", "GameOver");
+        gameOver.SetActive(false);
 
         timer = Make("Timer", "Untagged").AddComponent<Timer>();
         timer.timeValue = 120;
@@ -124,6 +125,7 @@ public static class Host
         watcher.transform.rotation = Quaternion.Euler(0, 60, 0);
         sensor = watcher.AddComponent<AISensor>();
         sensor.detectBar = detect;
+        sensor.gameOver = gameOver;
         Set(sensor, "playerObject", player);
         Set(sensor, "strength", 30f);
 
@@ -140,7 +142,9 @@ public static class Host
             }
         }
 
-        Make("Ground", "Untagged", new Vector3(0, -1, 0)).AddComponent<Collider>().size = new Vector3(60, 2, 60);
+        var ground = Make("Ground", "Untagged", new Vector3(0, -1, 0));
+        ground.layer = 8;
+        ground.AddComponent<Collider>().size = new Vector3(60, 2, 60);
         var enemy = Make("Enemy", "Untagged", new Vector3(20, 1, 20));
         agent = enemy.AddComponent<NavMeshAgent>();
         var patrol = enemy.AddComponent<enemyAIPatrol>();

@@ -14,6 +14,7 @@ namespace UnityEngine
         public static readonly List<GameObject> scene = new List<GameObject>();
 
         public string name, tag = "Untagged";
+        public int layer;
         public bool activeSelf = true;
         public readonly List<Component> components = new List<Component>();
         public Transform transform => GetComponent<Transform>();
@@ -95,11 +96,11 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // whether the ray hits the box of an active Collider within maxDistance
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
+        // whether the ray hits the box of an active Collider on one of the mask's layers within maxDistance
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
         {
             var d = direction.normalized;
-            foreach (var box in GameObject.scene.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<Collider>()))
+            foreach (var box in GameObject.scene.Where(o => o.activeSelf && (layerMask & 1 << o.layer) != 0).SelectMany(o => o.components.OfType<Collider>()))
             {
                 float near = 0, far = maxDistance;
                 var p = box.transform.position;

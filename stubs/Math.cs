@@ -79,6 +79,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float Infinity = float.PositiveInfinity;
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
         public static float Min(float a, float b) => MathF.Min(a, b);

@@ -168,6 +168,9 @@ public class GameTests
         {
             var enemy = GameObject.Find("Enemy").transform;
             var agent = enemy.GetComponent<NavMeshAgent>();
+            // desks under the whole patrol range, outside the ground layer, and the enemy at the ground's corner
+            new GameObject("Desks").AddComponent<Collider>().size = new Vector3(100, 1, 100);
+            enemy.position = new Vector3(30, 1, 30);
             for (int frame = 0; frame < 600; frame++)
             {
                 var (from, before) = (enemy.position, agent.destination);

@@ -71,7 +71,7 @@ public class AISensor : MonoBehaviour
         pikabu = GameObject.FindGameObjectWithTag("Pikabu").GetComponent<Image>();
         gameMusic = GameObject.FindGameObjectWithTag("GameMusic").GetComponent<AudioSource>();
         detectAtabar = GameObject.FindGameObjectWithTag("Detect").GetComponent<Image>();
-        gameOver = GameObject.FindGameObjectWithTag("GameOver");
+        if (gameOver == null) gameOver = GameObject.FindGameObjectWithTag("GameOver");
         LookCount = GameObject.FindGameObjectWithTag("LookCount").GetComponent<TextMeshProUGUI>();
         pointText = GameObject.FindGameObjectWithTag("PointText").GetComponent<TextMeshProUGUI>();
         playerTransform = GameObject.FindGameObjectWithTag("Player").GetComponent<Transform>();

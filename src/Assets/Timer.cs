@@ -8,7 +8,7 @@ public class Timer : MonoBehaviour
     public GameObject gameOver;
     void Start()
     {
-        gameOver = GameObject.FindGameObjectWithTag("GameOver");
+        if (gameOver == null) gameOver = GameObject.FindGameObjectWithTag("GameOver");
     }
 
     void Update()

@@ -57,7 +57,7 @@ public class enemyAIPatrol : MonoBehaviour
 
         destPoint = new Vector3(transform.position.x + x, transform.position.y, transform.position.z + z);
 
-        if(Physics.Raycast(destPoint, -Vector3.up, groundLayer))
+        if(Physics.Raycast(destPoint, -Vector3.up, Mathf.Infinity, groundLayer))
         {
             walkpointSet = true;
         }
