@@ -158,7 +158,7 @@ public static class Host
     {
         string Shown(bool shown) => shown ? "shown" : "hidden";
         string Mark(Button b) => b.GetComponent<Image>().color == Color.green ? "(green)" : b.GetComponent<Image>().color == Color.red ? "(red)" : b.interactable ? "" : "(closed)";
-        var screen = $"{timer.timeText.text} | {sensor.pointText.text} | {sensor.LookCount.text} | detection bar {sensor.detectAtabar.fillAmount * 100:0}%\n"
+        var screen = $"{timer.timeText.text} | {sensor.pointText.text} | {sensor.LookCount.text} | detection bar {sensor.detectionBar.fillAmount * 100:0}%\n"
             + $"peek image {Shown(sensor.pikabu.enabled)} | answer sheet {Shown(sensor.fillPanel.enabled)} | game over {Shown(sensor.gameOver.activeSelf)} | music {(sensor.gameMusic.enabled ? "playing" : "stopped")}\n"
             + $"enemy at {agent.transform.position} heading to {agent.destination?.ToString() ?? "nowhere"} | camera at {view.position}\n";
         foreach (var panel in sensor.questionPanels.Where(p => p.activeSelf))

@@ -62,11 +62,11 @@ public class GameTests
         {
             yield return "press E";
             yield return "wait 200";
-            Assert.Equal(1, Sensor.detectAtabar.fillAmount);
+            Assert.Equal(1, Sensor.detectionBar.fillAmount);
             yield return "release E";
             yield return "press E";
             yield return "wait 60";
-            Assert.InRange(Sensor.detectAtabar.fillAmount, 0.5f, 0.7f);
+            Assert.InRange(Sensor.detectionBar.fillAmount, 0.5f, 0.7f);
             Assert.False(GameOver);
             yield return "wait 80";
             Assert.True(GameOver);
@@ -223,13 +223,13 @@ public class GameTests
             teacher.rotation = Quaternion.Euler(0, 180, 0);
             yield return "press E";
             yield return "wait 50";
-            float drained = Sensor.detectAtabar.fillAmount;
+            float drained = Sensor.detectionBar.fillAmount;
             Assert.True(drained < 1);
             teacher.rotation = Quaternion.Euler(0, 90, 0);
             yield return "wait 10";
-            Assert.True(Sensor.detectAtabar.fillAmount > drained);
+            Assert.True(Sensor.detectionBar.fillAmount > drained);
             yield return "wait 200";
-            Assert.Equal(1, Sensor.detectAtabar.fillAmount);
+            Assert.Equal(1, Sensor.detectionBar.fillAmount);
         }
         Assert.True(Play(Game()));
     }

@@ -16,7 +16,7 @@ public class AISensor : MonoBehaviour
     public Image detectBar;
     public Image pikabu;
     public bool isPeeking = false;
-    public Image detectAtabar;
+    public Image detectionBar;
     public GameObject gameOver;
     public float lookCount = 0;
     public TextMeshProUGUI LookCount;
@@ -70,7 +70,7 @@ public class AISensor : MonoBehaviour
         scanInterval = 1.0f / scanFrequency;
         pikabu = GameObject.FindGameObjectWithTag("Pikabu").GetComponent<Image>();
         gameMusic = GameObject.FindGameObjectWithTag("GameMusic").GetComponent<AudioSource>();
-        detectAtabar = GameObject.FindGameObjectWithTag("Detect").GetComponent<Image>();
+        detectionBar = GameObject.FindGameObjectWithTag("Detect").GetComponent<Image>();
         if (gameOver == null) gameOver = GameObject.FindGameObjectWithTag("GameOver");
         LookCount = GameObject.FindGameObjectWithTag("LookCount").GetComponent<TextMeshProUGUI>();
         pointText = GameObject.FindGameObjectWithTag("PointText").GetComponent<TextMeshProUGUI>();
@@ -168,7 +168,7 @@ public class AISensor : MonoBehaviour
             StopFill();
         }
 
-        if(detectAtabar.fillAmount <= 0.1f)
+        if(detectionBar.fillAmount <= 0.1f)
         {
             Time.timeScale = 0;
             gameOver.SetActive(true);
